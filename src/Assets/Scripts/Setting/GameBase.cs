@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GameBase : ScriptableObject {
+	public int choose = 0;
+}
