@@ -91,7 +91,7 @@ public class TouchPadWeapon: MonoBehaviour {
 		});
 		Observable.EveryUpdate ().TakeUntilDisable (this).Subscribe (_ => {
 			Vector3 v3Temp = rayCasterTrans.localPosition;
-			if (gameMode.currentWeapon.typeWeapon == TypeWeapon.pistol)
+			if (gameMode.currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol)
 				v3Temp += V3Rand * Mathf.Clamp (gameMode.triggerPush.Value, 0.5f, 1f);
 			else
 				v3Temp += V3Rand * (gameMode.isTrigger.Value ? 2.5f : 0.5f);
