@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -10,6 +11,24 @@ using Object = UnityEngine.Object;
 
 public static class Host
 {
+    // Unity's frames keep pace with the clock; these run as fast as they can, so UniRx's timed operators read the frames' time.
+    class FrameClock : IScheduler, ISchedulerPeriodic
+    {
+        public DateTimeOffset Now => DateTimeOffset.UnixEpoch.AddSeconds(Time.time);
+        public IDisposable Schedule(Action action) => Scheduler.MainThread.Schedule(action);
+        public IDisposable Schedule(TimeSpan dueTime, Action action) => Scheduler.MainThread.Schedule(dueTime, action);
+        public IDisposable SchedulePeriodic(TimeSpan period, Action action) => ((ISchedulerPeriodic)Scheduler.MainThread).SchedulePeriodic(period, action);
+    }
+
+    // Starts the gun scene for the chosen weapon, as the menu would.
+    public static void Start(int choose)
+    {
+        Scheduler.DefaultSchedulers.TimeBasedOperations = new FrameClock();
+        GunScene.Register(choose);
+        SceneManager.LoadSceneAsync(1);
+        Frames.Run(1);
+    }
+
     static Vector2 Center => new Vector2(Screen.width / 2, Screen.height / 2);
 
     static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
@@ -75,7 +94,8 @@ public static class Host
             s.Append($" | ammo {VTextValue.FindText("ammo_edit").valueString.Value} | coins {Setting.Inst.COIN.Value}");
             s.Append("\nequipped: " + string.Join(", ", Setting.Inst.ds.partEquipLis[choose].numEquipPart.Select(i => i + " " + gm.partList[i].enName)));
             s.Append("\npart buttons: " + string.Join(", ", Object.FindObjectsOfType<VButtonLock>().Select(b =>
-                b.id + (b.numLock.Value == 0 ? " open" : b.numLock.Value == 1 ? " ad" : " " + b.cost + " coins"))));
+                b.id + (b.numLock.Value == 0 ? " open" : b.numLock.Value == 1 ? " ad" : " " + b.cost + " coins")
+                + (b.GetComponent<PartItem>().selectImage.gameObject.activeSelf ? " (fitted)" : ""))));
         }
         s.Append("\nbuttons: " + string.Join(" ", Object.FindObjectsOfType<VButton>().Where(b => b is not VButtonLock && Shown(b))
             .Select(b => b.nameObject + (b.state.Value > 0 ? "(on)" : ""))));

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -21,23 +20,23 @@ public abstract class SceneTest
         VButton.listObject.Clear();
         if (freshPrefs) PlayerPrefs.DeleteAll();
         VPreferences.soundEnabled.Value = true;
-        GunScene.Register(choose);
-        SceneManager.LoadSceneAsync(1);
-        Frames.Run(1);
+        Host.Start(choose);
     }
 
     protected static GameMode Game => Object.FindObjectOfType<GameMode>();
     protected static DataSave Save => Setting.Inst.ds;
     protected static string Ammo => VTextValue.FindText("ammo_edit").valueString.Value;
 
-    // Runs the host's commands and returns what they printed.
-    protected static string Do(params string[] lines)
+    protected static string Capture(Action action)
     {
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
-        try { foreach (var line in lines) Host.Do(line); }
+        try { action(); }
         finally { Console.SetOut(console); }
         return output.ToString();
     }
+
+    // Runs the host's commands and returns what they printed.
+    protected static string Do(params string[] lines) => Capture(() => { foreach (var line in lines) Host.Do(line); });
 }

@@ -45,6 +45,7 @@ namespace UnityEngine
             foreach (var c in map.Values.OfType<Component>())
                 foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                     if (f.GetValue(c) is Object o && map.TryGetValue(o, out var m)) f.SetValue(c, m);
+            copy.name += "(Clone)";
             copy.transform.Refresh();
             return copy as T;
         }
