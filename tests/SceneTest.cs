@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -10,12 +11,19 @@ using Object = UnityEngine.Object;
 // Each test starts from a fresh PlayerPrefs file and a fresh gun scene, built and driven as the example host does.
 public abstract class SceneTest
 {
-    static SceneTest() => Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.GetTempFileName());
+    static SceneTest()
+    {
+        Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.GetTempFileName());
+        GunScene.Register(0);
+    }
 
     protected SceneTest() => Start(0, true);
 
+    // Leaves for the menu, as the player would, then clears what the last scene kept.
     protected static void Start(int choose, bool freshPrefs = false)
     {
+        SceneManager.LoadSceneAsync(0);
+        Frames.Run(1);
         foreach (var go in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null)) Object.DestroyImmediate(go);
         VButton.listObject.Clear();
         if (freshPrefs) PlayerPrefs.DeleteAll();
