@@ -146,10 +146,11 @@ public class JobTests : SceneTest
     [Fact]
     public void CoinsOutliveARestart()
     {
-        Do("click show_edit", "click part 2", "click ok");
+        Setting.Inst.COIN.Value = 70;
         Application.Pause(true);
+        Assert.Contains("\"coin\":70", PlayerPrefs.GetString("data"));
         Start(0);
-        Assert.Equal(50, Setting.Inst.COIN.Value);
+        Assert.Equal(70, Setting.Inst.COIN.Value);
     }
 
     [Fact]

@@ -80,73 +80,21 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tween DOMove(this Transform t, Vector3 to, float duration)
-        {
-            var from = t.position;
-            return new Tween(t, duration, k => t.position = Vector3.Lerp(from, to, k));
-        }
+        static Tween To<T>(UnityEngine.Object target, T from, T to, Func<T, T, float, T> lerp, Action<T> set, float duration) =>
+            new Tween(target, duration, k => set(lerp(from, to, k)));
 
-        public static Tween DOMoveZ(this Transform t, float to, float duration)
-        {
-            var from = t.position.z;
-            return new Tween(t, duration, k => t.position = new Vector3(t.position.x, t.position.y, Mathf.Lerp(from, to, k)));
-        }
-
-        public static Tween DOLocalMove(this Transform t, Vector3 to, float duration)
-        {
-            var from = t.localPosition;
-            return new Tween(t, duration, k => t.localPosition = Vector3.Lerp(from, to, k));
-        }
-
-        public static Tween DORotateQuaternion(this Transform t, Quaternion to, float duration)
-        {
-            var from = t.rotation;
-            return new Tween(t, duration, k => t.rotation = Quaternion.Slerp(from, to, k));
-        }
-
-        public static Tween DOLookAt(this Transform t, Vector3 towards, float duration) =>
-            t.DORotateQuaternion(Quaternion.LookRotation(towards - t.position), duration);
-
-        public static Tween DOScale(this Transform t, Vector3 to, float duration)
-        {
-            var from = t.localScale;
-            return new Tween(t, duration, k => t.localScale = Vector3.Lerp(from, to, k));
-        }
-
-        public static Tween DOAnchorPos(this RectTransform t, Vector2 to, float duration)
-        {
-            var from = t.anchoredPosition;
-            return new Tween(t, duration, k => t.anchoredPosition = Vector2.Lerp(from, to, k));
-        }
-
-        public static Tween DOColor(this Material m, Color to, float duration)
-        {
-            var from = m.color;
-            return new Tween(null, duration, k => m.color = Color.Lerp(from, to, k));
-        }
-
-        public static Tween DOColor(this Light l, Color to, float duration)
-        {
-            var from = l.color;
-            return new Tween(l, duration, k => l.color = Color.Lerp(from, to, k));
-        }
-
-        public static Tween DOColor(this Graphic g, Color to, float duration)
-        {
-            var from = g.color;
-            return new Tween(g, duration, k => g.color = Color.Lerp(from, to, k));
-        }
-
-        public static Tween DOFieldOfView(this Camera c, float to, float duration)
-        {
-            var from = c.fieldOfView;
-            return new Tween(c, duration, k => c.fieldOfView = Mathf.Lerp(from, to, k));
-        }
-
-        public static Tween DOFade(this CanvasGroup g, float to, float duration)
-        {
-            var from = g.alpha;
-            return new Tween(g, duration, k => g.alpha = Mathf.Lerp(from, to, k));
-        }
+        public static Tween DOMove(this Transform t, Vector3 to, float duration) => To(t, t.position, to, Vector3.Lerp, v => t.position = v, duration);
+        public static Tween DOMoveZ(this Transform t, float to, float duration) =>
+            To(t, t.position.z, to, Mathf.Lerp, z => t.position = new Vector3(t.position.x, t.position.y, z), duration);
+        public static Tween DOLocalMove(this Transform t, Vector3 to, float duration) => To(t, t.localPosition, to, Vector3.Lerp, v => t.localPosition = v, duration);
+        public static Tween DORotateQuaternion(this Transform t, Quaternion to, float duration) => To(t, t.rotation, to, Quaternion.Slerp, q => t.rotation = q, duration);
+        public static Tween DOLookAt(this Transform t, Vector3 towards, float duration) => t.DORotateQuaternion(Quaternion.LookRotation(towards - t.position), duration);
+        public static Tween DOScale(this Transform t, Vector3 to, float duration) => To(t, t.localScale, to, Vector3.Lerp, v => t.localScale = v, duration);
+        public static Tween DOAnchorPos(this RectTransform t, Vector2 to, float duration) => To(t, t.anchoredPosition, to, Vector2.Lerp, v => t.anchoredPosition = v, duration);
+        public static Tween DOColor(this Material m, Color to, float duration) => To(null, m.color, to, Color.Lerp, c => m.color = c, duration);
+        public static Tween DOColor(this Light l, Color to, float duration) => To(l, l.color, to, Color.Lerp, c => l.color = c, duration);
+        public static Tween DOColor(this Graphic g, Color to, float duration) => To(g, g.color, to, Color.Lerp, c => g.color = c, duration);
+        public static Tween DOFieldOfView(this Camera c, float to, float duration) => To(c, c.fieldOfView, to, Mathf.Lerp, f => c.fieldOfView = f, duration);
+        public static Tween DOFade(this CanvasGroup g, float to, float duration) => To(g, g.alpha, to, Mathf.Lerp, a => g.alpha = a, duration);
     }
 }
