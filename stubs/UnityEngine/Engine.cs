@@ -112,7 +112,6 @@ namespace UnityEngine
         public static float unscaledTime => time;
         public static float unscaledDeltaTime => deltaTime;
         public static float fixedTime => time;
-        public static float realtimeSinceStartup => time;
     }
 
     public static class Application

@@ -50,7 +50,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !a.Equals(b);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.N * b.N);
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(System.Numerics.Vector3.Cross(a.N, b.N));
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
         public bool Equals(Vector3 o) => (this - o).magnitude < 1e-5f;
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
@@ -100,8 +99,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
-        public static Color clear => default;
         public static Color Lerp(Color x, Color y, float t)
         {
             t = Mathf.Clamp01(t);
@@ -129,8 +126,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random(0);
-        public static void InitState(int seed) => random = new System.Random(seed);
+        static readonly System.Random random = new System.Random(0);
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
         public static int Range(int min, int max) => max > min ? random.Next(min, max) : min;
     }

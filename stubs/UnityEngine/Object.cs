@@ -93,7 +93,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; }
         public GameObject gameObject => this;
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
@@ -133,7 +132,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             includeInactive || activeInHierarchy
                 ? GetComponents<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray()
@@ -148,7 +146,7 @@ namespace UnityEngine
 
         internal GameObject Clone(Transform parent, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(name) { active = active, tag = tag, layer = layer };
+            var copy = new GameObject(name) { active = active, tag = tag };
             map[this] = copy;
             foreach (var c in components)
             {
@@ -170,7 +168,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string method, object value) => gameObject.SendMessage(method, value);
         internal Component Copy() { var c = (Component)MemberwiseClone(); all.Add(c); return c; }
