@@ -26,7 +26,7 @@ public static class Host
         Scheduler.DefaultSchedulers.TimeBasedOperations = new FrameClock();
         GunScene.Register(choose);
         SceneManager.LoadSceneAsync(1);
-        Frames.Run(1);
+        Frames.Run(2);
     }
 
     static Vector2 Center => new Vector2(Screen.width / 2, Screen.height / 2);
