@@ -53,7 +53,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             var o = Instantiate(original);
-            var t = (o as GameObject)?.transform ?? (o as Component)?.transform;
+            var t = (o as GameObject).transform;
             t.position = position;
             t.rotation = rotation;
             return o;
@@ -66,7 +66,7 @@ namespace UnityEngine
             if (!o) return;
             var go = o as GameObject;
             var comps = go ? go.GetComponentsInChildren<Component>(true).Reverse().ToArray() : new[] { (Component)o };
-            foreach (var c in comps) all.Remove(c is Transform t ? t.gameObject : c);
+            foreach (var t in comps.OfType<Transform>()) all.Remove(t.gameObject);
             all.RemoveAll(comps.Contains);
             foreach (var b in comps.OfType<Behaviour>()) b.Refresh(true);
             foreach (var c in comps)
@@ -94,7 +94,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -181,14 +180,18 @@ namespace UnityEngine
         public bool enabled { get => _enabled; set { _enabled = value; Refresh(); } }
         public bool isActiveAndEnabled => on;
 
-        internal override void CopyFrom(Component c) { on = awoken = false; if (this is MonoBehaviour m) m.started = false; }
+        internal override void CopyFrom(Component c)
+        {
+            on = awoken = false;
+            if (this is MonoBehaviour m) (m.started, m.routines) = (false, new List<Coroutine>());
+        }
 
         internal void Refresh(bool ending = false)
         {
             if (Frames.loading || destroyed) return;
             var act = !ending && gameObject.activeInHierarchy;
             if (act && !awoken) { awoken = true; (this as MonoBehaviour)?.Message("Awake"); }
-            var want = act && _enabled && !destroyed;
+            var want = act && _enabled;
             if (want == on) return;
             on = want;
             if (this is MonoBehaviour mb)
@@ -203,7 +206,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal bool started;
-        internal readonly List<Coroutine> routines = new List<Coroutine>();
+        internal List<Coroutine> routines = new List<Coroutine>();
 
         internal void Message(string method, object arg = null)
         {

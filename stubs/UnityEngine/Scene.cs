@@ -13,7 +13,11 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        internal override void CopyFrom(Component c) { children.Clear(); parent = null; }
+        internal override void CopyFrom(Component c)
+        {
+            var t = (Transform)c;
+            (localPosition, localRotation, localScale) = (t.localPosition, t.localRotation, t.localScale);
+        }
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
