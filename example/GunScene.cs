@@ -168,7 +168,7 @@ public static class GunScene
             weapon.aimCanvasObj = Go("aim_canvas", weapon.transform, false);
             weapon.fireModeCamPositon = new Vector3(0.5f, -0.5f, -8);
             weapon.fireModeCamAimPositon = new Vector3(0, -0.3f, -9);
-            weapon.offsetCamAim = new[] { Vector3.zero, new Vector3(0, 0, 1), new Vector3(0, 0, 2) };
+            weapon.offsetCamAim = new[] { Vector3.zero, new Vector3(0, 0.05f, 0), new Vector3(0, 0.1f, 0) };
             weapon.offsetAim = new[] { new Vector3(0, -0.2f, 0), new Vector3(0, -0.25f, 0), new Vector3(0, -0.3f, 0) };
             var iron = Go("iron_sight", weapon.transform).transform;
             StateAnimator("trigger", weapon.transform, new Vector3(-20, 0, 0));

@@ -117,8 +117,10 @@ public class JobTests : SceneTest
     public void AimZoomsInAndBack()
     {
         var touchPadWeapon = Game.touchPadWeapon;
-        Do("click mode_fire", "wait 1", "click aim", "wait 1");
+        Setting.Inst.OnLockAllItem();
+        Do("click show_edit", "click part 8", "click mode_fire", "wait 1", "click aim", "wait 1");
         Assert.Equal(touchPadWeapon.fieldOfViewAim, touchPadWeapon.camWeapon.fieldOfView);
+        Assert.Equal(touchPadWeapon.rayCasterTrans.position.y + 0.05f, touchPadWeapon.camWeapon.transform.position.y, 4);
         Assert.True(Game.currentWeapon.aimCanvasObj.activeSelf);
         Do("click aim", "wait 1");
         Assert.Equal(touchPadWeapon.fieldOfView, touchPadWeapon.camWeapon.fieldOfView);
