@@ -1,3 +1,4 @@
+using DG.Tweening;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
@@ -173,6 +174,9 @@ public class RuleTests : SceneTest
         text.nameText = "t";
         text.value.Value = 2.4f;
         Assert.Equal("2", text.GetComponent<Text>().text);
+        text.enabled = false;
+        text.enabled = true;
+        Assert.Equal("2", text.GetComponent<Text>().text);
         text.format = VTextValue.FormatValue.f;
         text.value.Value = 1;
         Assert.Equal("1.00", text.GetComponent<Text>().text);
@@ -188,9 +192,10 @@ public class RuleTests : SceneTest
         Assert.NotNull(item.GetText("text"));
         Assert.Null(item.GetRect());
         Assert.Contains("Log: ", Capture(() => Assert.Null(item.GetImage("missing"))));
+        var go = item.gameObject;
         item.DestroyItem();
         Frames.Run(1);
-        Assert.False(item);
+        Assert.False(go);
     }
 
     [Fact]
@@ -203,5 +208,21 @@ public class RuleTests : SceneTest
         VUIAnimator.SetDefault("parts");
         Assert.Equal(panel.stateList[0].pos, panel.rectTrans.anchoredPosition);
         Assert.Equal(0, panel.state.Value);
+
+        var go = new GameObject("scaled", typeof(RectTransform));
+        go.SetActive(false);
+        go.AddComponent<Image>();
+        var scaled = go.AddComponent<VUIAnimator>();
+        scaled.nameAnimator = "parts";
+        scaled.stateList.Add(new VUIAnimator.State(0.3f, Vector2.one * -1, Vector3.zero, default, Ease.Linear, false, Vector3.zero));
+        scaled.stateList.Add(new VUIAnimator.State(0.3f, Vector2.zero, Vector3.one, default, Ease.Linear, true, Vector3.zero));
+        VUIAnimator.SetDefault("parts");
+        VUIAnimator.SetState("parts", 1);
+        Frames.Seconds(0.5f);
+        VUIAnimator.SetState("parts", 0);
+        Frames.Seconds(0.5f);
+        Assert.False(go.activeSelf);
+        VUIAnimator.SetState("parts", 2);
+        Assert.Equal(Vector3.zero, scaled.rectTrans.localScale);
     }
 }

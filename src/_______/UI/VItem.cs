@@ -117,7 +117,7 @@ public class VItem : MonoBehaviour
     public void DestroyItem()
     {
         destroyEvent.OnNext(this);
-        Destroy(this);    
+        Destroy(gameObject);    
     }
     
     public RectTransform GetRect(string nameObject = "self")

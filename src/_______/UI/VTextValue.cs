@@ -55,7 +55,7 @@ public class VTextValue : MonoBehaviour
                 text.text = x.ToString();
         }).AddTo(dis);
         
-        valueString.Subscribe(x => { text.text = valueString.Value; }).AddTo(dis);
+        valueString.Skip(string.IsNullOrEmpty(valueString.Value) ? 1 : 0).Subscribe(x => { text.text = valueString.Value; }).AddTo(dis);
     }
 
     private void OnDisable()

@@ -84,7 +84,7 @@ public class VUIAnimator : MonoBehaviour
 
     public void Animation(int x)
     {
-        if (stateList[state.Value].active)
+        if (stateList.Count > x && stateList[x].active)
         {
             gameObject.SetActive(true);
         }
@@ -103,6 +103,8 @@ public class VUIAnimator : MonoBehaviour
         {
             colorTween.Pause();
         }
+
+        posTween = scaleTween = colorTween = null;
 
         var ease = stateList.Count > x ? stateList[x].ease : DOTween.defaultEaseType;
         
@@ -132,9 +134,10 @@ public class VUIAnimator : MonoBehaviour
             }
         }
 
-        if (posTween != null)
+        var tween = posTween ?? scaleTween ?? colorTween;
+        if (tween != null)
         {
-            posTween.OnComplete(() =>
+            tween.OnComplete(() =>
             {
                 if (!stateList[state.Value].active)
                 {
@@ -144,6 +147,10 @@ public class VUIAnimator : MonoBehaviour
                     }
                 }
             });
+        }
+        else if (stateList.Count > x && !stateList[x].active && Application.isPlaying)
+        {
+            gameObject.SetActive(false);
         }
     }
     
@@ -166,6 +173,8 @@ public class VUIAnimator : MonoBehaviour
 
         foreach (var animator in lis)
         {
+            animator.image = animator.GetComponent<Image>();
+            animator.rectTrans = animator.image.rectTransform;
             animator.rectTrans.anchoredPosition = animator.stateList[0].pos;
             animator.rectTrans.localScale = animator.stateList[0].scale;
             animator.image.color = animator.stateList[0].color;
