@@ -51,7 +51,6 @@ public class TouchPadWeapon: MonoBehaviour {
 		if (image == null)
 			image = GetComponent<Image> ();
 
-		float tDown = 0;
 		if (gameMode.isEditMode.Value)
 			return;
 		SetCamPos ();
@@ -63,7 +62,6 @@ public class TouchPadWeapon: MonoBehaviour {
 		});
 
 		image.OnDragAsObservable ().TakeUntilDisable (this).Subscribe (e => {
-			tDown = Time.time;
 			pointV3 = cam.ScreenToWorldPoint (e.position);
 			deltaDragV3 = pointV3 - dragPointV3;
 			deltaDragV3 = new Vector3 (deltaDragV3.x, deltaDragV3.y, 0) * kSensitivity;

@@ -229,7 +229,7 @@ public class GameMode : MonoBehaviour
         isLaser.TakeUntilDisable(this).Subscribe(b =>
         {
             VButton.GetButton("laser").state.Value = b?1:0;
-            for (int i = (int)currentWeapon.typeWeapon == 0 ? 0 : 2; i < ((int)currentWeapon.typeWeapon == 0 ? 2 : 4); i++)
+            for (int i = currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol ? 0 : 2; i < (currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol ? 2 : 4); i++)
             {
                 GetPartWeapon(GroupPart.laser, i).dopObjList[0].gameObject.SetActive(false);
             }
@@ -238,12 +238,12 @@ public class GameMode : MonoBehaviour
             {
                 return;
             }
-            GetPartWeapon(GroupPart.laser,numEquipLaser.Value > 0?numEquipLaser.Value-1 + ((int) currentWeapon.typeWeapon == 0 ? 0 : 2):0).dopObjList[0].gameObject.SetActive(b);
+            GetPartWeapon(GroupPart.laser,numEquipLaser.Value > 0?numEquipLaser.Value-1 + (currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol ? 0 : 2):0).dopObjList[0].gameObject.SetActive(b);
         });
         isLight.TakeUntilDisable(this).Subscribe(b =>
         {
             VButton.GetButton("light").state.Value = b?1:0;
-            for (int i = (int)currentWeapon.typeWeapon == 0 ? 0 : 2; i < ((int)currentWeapon.typeWeapon == 0 ? 2 : 4); i++)
+            for (int i = currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol ? 0 : 2; i < (currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol ? 2 : 4); i++)
             {
                 Weapon.Parts part = GetPartWeapon(GroupPart.laser, i);
                 if (part.dopObjList.Count > 1)
@@ -256,7 +256,7 @@ public class GameMode : MonoBehaviour
             {
                 return;
             }
-            Weapon.Parts partLaser = GetPartWeapon(GroupPart.laser,numEquipLaser.Value > 0?numEquipLaser.Value-1 + ((int) currentWeapon.typeWeapon == 0 ? 0 : 2):0);
+            Weapon.Parts partLaser = GetPartWeapon(GroupPart.laser,numEquipLaser.Value > 0?numEquipLaser.Value-1 + (currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol ? 0 : 2):0);
             if (partLaser.dopObjList.Count>1)
             {
                 partLaser.dopObjList[1].gameObject.SetActive(b);
@@ -519,7 +519,6 @@ public class GameMode : MonoBehaviour
 
     public void EquipParts()
     {
-        DataSave ds = Setting.Inst.ds;
         foreach (var part in currentWeapon.partsList)
         {
             part.mainObj.SetActive(IsEquipPart(part.groupPart, part.id));
@@ -562,10 +561,10 @@ public class GameMode : MonoBehaviour
 
     void CheckLaser()
     {
-        if (IsEquipPart(GroupPart.laser,(int)currentWeapon.typeWeapon == 0?0:2))
+        if (IsEquipPart(GroupPart.laser,currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol?0:2))
         {
             numEquipLaser.SetValueAndForceNotify(1);
-        }else if (IsEquipPart(GroupPart.laser,1+((int)currentWeapon.typeWeapon == 0?0:2)))
+        }else if (IsEquipPart(GroupPart.laser,1+(currentWeapon.typeWeapon == Weapon.TypeWeapon.pistol?0:2)))
         {
             numEquipLaser.SetValueAndForceNotify(2);
         }
